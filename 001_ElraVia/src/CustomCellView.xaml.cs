@@ -1,10 +1,8 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ElmetroMigration;
 using Rg.Plugins.Popup.Services;
 using Prism;
-using Prism.Services;
 
 namespace ElraVia
 {

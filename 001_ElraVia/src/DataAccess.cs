@@ -992,9 +992,8 @@ namespace ElraVia
 			var list = ExplodeExtraProperties(current);
 			var item = list.FirstOrDefault(x => x.Key == udfName);
 
-			// A missing key yields the default pair, whose Key is null, and that is how "not
-			// found" is detected here.
-			if (item.Key == null)
+			// A missing key yields null, and that is how "not found" is detected here.
+			if (item == null)
 			{
 				item = new KeyValuePairWritable<string, string>(udfName, (udfValue ?? string.Empty));
 				list.Add(item);
@@ -1010,7 +1009,7 @@ namespace ElraVia
 			var list = ExplodeExtraProperties(current);
 			var item = list.FirstOrDefault(x => x.Key == udfName);
 
-			if (item.Key != null)
+			if (item != null)
 				list.Remove(item);
 
 			return ImplodeExtraProperties(list);

@@ -7,6 +7,7 @@ using AiForms.Renderers;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using EntryCell = AiForms.Renderers.EntryCell;
 
 namespace ElraVia.Pages
 {

@@ -1,5 +1,3 @@
-using ElraVia.DownloadClasses;
-using ElraVia.Utils;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
