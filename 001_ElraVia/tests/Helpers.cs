@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
@@ -29,6 +30,31 @@ namespace ElraVia.Tests
 
     static class Phones
     {
+        static ReportServer.Server server;
+
+        public static int ServerPort => (server ??= new ReportServer.Server(0, Path.Combine(AppContext.BaseDirectory, "data"))).Port;
+
+        /// <summary>
+        /// A started phone whose app is pointed at the report server of the tests.
+        /// </summary>
+        public static Phone.Phone Started()
+        {
+            var phone = new Phone.Phone();
+            phone.Start();
+            Config.IPAddressGateway = "localhost";
+            Config.Port = ServerPort;
+            return phone;
+        }
+
+        public static Phone.Phone LoggedIn(string user = "john", string password = "1234")
+        {
+            var phone = Started();
+            phone.Command("type username " + user);
+            phone.Command("type password " + password);
+            Assert.StartsWith("== Categories", phone.Command("tap LOGIN"));
+            return phone;
+        }
+
         /// <summary>
         /// Runs the commands one after another and returns the last screen.
         /// </summary>
