@@ -25,10 +25,8 @@ namespace ElraVia
 
         void Handle_Clicked(object sender, System.EventArgs e)
         {
-            // The circle button's Text is bound to the report Index and drawn in a transparent
-            // colour, so the tap handler reads the index back from it; a non-numeric Text throws.
-            var idx = int.Parse((sender as Button).Text);
-            var report = Report.ReportsList[idx];
+            // The circle button's binding context is the row's ReportViewModel; its Tag is the report.
+            var report = ((sender as Button).BindingContext as ViewModels.ReportViewModel).Tag;
             (Prism.PrismApplicationBase.Current as Application).MainPage.DisplayAlert("Description", report.Description, "OK");
         }
     }

@@ -1122,7 +1122,7 @@ namespace ElraVia.Pages
                         var textEntryCell = new EntryCell
                         {
                             BackgroundColor = GlobalSettings.MainTextColor,
-                            Title = GetName(param.Item1, param.Item3),
+                            Title = param.Item1,
                             Placeholder = "Enter Value",
                             Keyboard = Keyboard.Text,
                             IconSource = "textbox.png",
@@ -1404,9 +1404,9 @@ namespace ElraVia.Pages
                     var parameterValue = entryCell.ValueText;
 
                    
-                    // The entry cell is matched back to its parameter by Title. Number, switch and
-                    // date cells use the raw parameter name as Title so this lookup finds them.
-                    // Their titles must not be passed through GetName.
+                    // The entry cell is matched back to its parameter by Title. Number, text,
+                    // switch and date cells use the raw parameter name as Title so this lookup
+                    // finds them. Their titles must not be passed through GetName.
                     var paramVal = parameters.Find(x => x.Item1 == entryCell.Title).Item2;
 
                     if (paramVal.IsEquivalentTo(typeof(int)))
