@@ -101,5 +101,35 @@ namespace ElraVia.Tests
             Assert.Equal(3, Config.Round);
             Assert.Equal("lan.example", Config.LanAddress);
         }
+    
+
+        [Fact]
+        public void RemoveAllDataDeletesTheStoredFilesAndTheirLists()
+        {
+            Directory.CreateDirectory(Config.DataPath);
+            File.WriteAllLines(Config.ProductStoreFile, new[] { "Product", "1", "7\u0014Tea" });
+            File.WriteAllLines(Config.ClientStoreFile, new[] { "Client", "1", "1\u0014Shop\u0014Addr\u00141\u0014\u0014\u0014\u0014\u0014C1\u00140\u00142" });
+            DataAccess.Initialize();
+            Assert.NotEmpty(Product.Products);
+            Assert.NotEmpty(Client.Clients);
+
+            DataAccess.RemoveAllData();
+
+            Assert.False(File.Exists(Config.ProductStoreFile) || File.Exists(Config.ClientStoreFile));
+            Assert.Empty(Product.Products);
+            Assert.Empty(Client.Clients);
+        }
+
+        [Fact]
+        public void LoggerStartsANewLogWhenTheLogIsLarge()
+        {
+            Directory.CreateDirectory(Config.DataPath);
+            File.WriteAllText(Config.LogFile, new string('x', 1024 * 1024 + 1));
+
+            Logger.CreateLog("after the roll-over");
+
+            Assert.Equal(1024 * 1024 + 1, new FileInfo(Config.LogFilePrevious).Length);
+            Assert.EndsWith(" after the roll-over" + Environment.NewLine, File.ReadAllText(Config.LogFile));
+        }
     }
 }
