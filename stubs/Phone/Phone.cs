@@ -50,7 +50,7 @@ namespace Phone
             {
                 if (!initialized)
                 {
-                    Device.PlatformServices = new PhonePlatformServices();
+                    Device.PlatformServices = new PhonePlatformServices(mainThread);
                     Device.SetIdiom(TargetIdiom.Phone);
                     DependencyService.Register<ISystemResourcesProvider, PhoneResources>();
                     DependencyService.Register<IDeviceInfo, PhoneDeviceInfo>();
@@ -488,13 +488,20 @@ namespace Phone
 
     class PhonePlatformServices : IPlatformServices
     {
-        public bool IsInvokeRequired => false;
+        readonly MainThread mainThread;
+
+        public PhonePlatformServices(MainThread mainThread)
+        {
+            this.mainThread = mainThread;
+        }
+
+        public bool IsInvokeRequired => SynchronizationContext.Current != mainThread;
 
         public string RuntimePlatform => Device.Android;
 
         public OSAppTheme RequestedTheme => OSAppTheme.Light;
 
-        public void BeginInvokeOnMainThread(Action action) => SynchronizationContext.Current?.Post(_ => action(), null);
+        public void BeginInvokeOnMainThread(Action action) => mainThread.Post(_ => action(), null);
 
         public Ticker CreateTicker() => new PhoneTicker();
 
@@ -531,9 +538,8 @@ namespace Phone
 
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
-            var context = SynchronizationContext.Current;
             Timer timer = null;
-            timer = new Timer(_ => context.Post(__ => { if (!callback()) timer.Dispose(); }, null), null, interval, interval);
+            timer = new Timer(_ => mainThread.Post(__ => { if (!callback()) timer.Dispose(); }, null), null, interval, interval);
         }
 
         public void QuitApplication() => Environment.Exit(0);

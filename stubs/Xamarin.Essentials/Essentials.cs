@@ -13,6 +13,8 @@ namespace Xamarin.Essentials
 {
     public static class Preferences
     {
+        static readonly object sync = new object();
+
         static string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "preferences.txt");
 
         static Dictionary<string, string> Load()
@@ -30,13 +32,20 @@ namespace Xamarin.Essentials
             return values;
         }
 
-        static string Read(string key) => Load().TryGetValue(key, out var value) ? value : null;
+        static string Read(string key)
+        {
+            lock (sync)
+                return Load().TryGetValue(key, out var value) ? value : null;
+        }
 
         static void Store(string key, string value)
         {
-            var values = Load();
-            values[key] = value;
-            File.WriteAllLines(FilePath, values.Select(x => x.Key + "=" + x.Value));
+            lock (sync)
+            {
+                var values = Load();
+                values[key] = value;
+                File.WriteAllLines(FilePath, values.Select(x => x.Key + "=" + x.Value));
+            }
         }
 
         public static bool Get(string key, bool defaultValue) => Read(key) is string v ? bool.Parse(v) : defaultValue;
