@@ -68,8 +68,6 @@ namespace Phone
             });
         }
 
-        public Application App => app;
-
         /// <summary>
         /// Runs one typed command and returns the screen after it, with a '?' line first when the
         /// command could not be done.
