@@ -417,15 +417,14 @@ namespace ElraVia
 							readingData = 60;
 							break;
 						case "Lot":
-							// The lot and vendor tables clear the inventory-site list, not their
-							// own lists, so the order of tables in the file matters for what
-							// survives.
+							// The lot table clears the inventory-site list, not a list of its own,
+							// so the order of tables in the file matters for what survives.
 							InventorySite.Clear(0);
 							reader.ReadLine();
 							readingData = 61;
 							break;
 						case "Vendor":
-							InventorySite.Clear(0);
+							Vendor.Clear(0);
 							reader.ReadLine();
 							readingData = 62;
 							break;

@@ -18,7 +18,7 @@ namespace ElraVia.Tests
         [Fact]
         public void LoadDataReadsEveryTableAndDropsBadRows()
         {
-            DataAccess.LoadData(DataFile(
+            var file = DataFile(
                 "Salesmen", "1|Ann|R1|ann@mail.example|pw|0|3|555", "2|Bad|R2|b@mail.example|pw|no|3|555",
                 "Reason", "1|Damaged",
                 "Category", "2", "10|Juices|0", "11|Cold juices|x",
@@ -28,13 +28,15 @@ namespace ElraVia.Tests
                 "Client", "2", "1|Shop|Addr|1|||||C1|10.5|2", "2|Short|Addr",
                 "ReportCategoryReport", "1|7|100",
                 "ReportCategory", "7|Sales|0",
-                "Report", "100|Summary|Desc", "101|Loose|No category"));
+                "Report", "100|Summary|Desc", "101|Loose|No category");
+            DataAccess.LoadData(file);
+            DataAccess.LoadData(file);
 
             Assert.Equal(new[] { "Ann" }, Salesman.List.Select(x => x.Name));
             Assert.Equal(new[] { "Damaged" }, Reason.Reasons.Select(x => x.Description));
             Assert.Equal(new[] { 0, 0 }, Category.Categories.Select(x => x.ParentId));
             Assert.Equal(new[] { "Tea" }, Product.Products.Select(x => x.Name));
-            var vendor = Vendor.VendorList.Last();
+            var vendor = Assert.Single(Vendor.VendorList);
             Assert.True(vendor.Name == "Fresh Farms" && vendor.IsActive && vendor.OpenBalance == 12.5m);
             Assert.Equal(new[] { "Main" }, InventorySite.InventorySiteList.Select(x => x.Name));
             var client = Assert.Single(Client.Clients);

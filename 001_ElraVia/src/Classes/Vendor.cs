@@ -25,5 +25,11 @@ namespace ElraVia.Classes
 		{
 			vendors.Add(vendor);
 		}
+
+		public static void Clear(int count)
+		{
+			vendors.Clear();
+			vendors.Capacity = count;
+		}
 	}
 }
