@@ -33,7 +33,7 @@ namespace ElraVia.Tests
             Assert.Equal(3, Employee.Employees.Count);
             Assert.Equal(3, Client.Clients.Count());
             Assert.Equal(3, Product.Products.Count);
-            Assert.Equal(9, Report.ReportsList.Count);
+            Assert.Equal(10, Report.ReportsList.Count);
             Assert.Equal(1, Config.VendorId);
             Assert.True(Config.ViewAllSalesmen);
             Assert.True(Commands.ExecuteAvailableReportsCommand(2));
@@ -94,6 +94,7 @@ namespace ElraVia.Tests
 
             Assert.Contains("Parameter Top must be of type Integer", phone.Do("back", "back", "back", "tap Inventory", "tap Product Movement", "set Top 12a", "tap Generate PDF"));
             Assert.Contains("Report Stock Forecast could not be load", phone.Do("answer OK", "back", "tap Stock Forecast", "tap Generate PDF"));
+            Assert.Contains("Stock on Hand", PdfText(phone.Do("answer OK", "back", "tap Stock on Hand", "tap Generate PDF")));
         }
 
         [Fact]

@@ -1373,9 +1373,6 @@ namespace ElraVia.Pages
             generatePdfBtn.IsBusy = true;
             var elements = new List<Tuple<string, object>>();
 
-            // This value is not used below.
-            var section = table.Root[0];
-
             for (int i = 0; i < table.Root.Count; i++)
             {
                 // Only the first cell of each section is read. This matches FillTable, which
