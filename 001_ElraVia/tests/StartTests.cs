@@ -51,7 +51,8 @@ namespace ElraVia.Tests
             Assert.Contains("Server: localhost", screen);
             Assert.Contains("Port: 4321", screen);
 
-            Assert.DoesNotContain("-- popup --", phone.Do("set Server 2", "outside"));
+            Assert.Contains("-- popup --", phone.Do("set Port 12a", "outside", "answer OK"));
+            Assert.DoesNotContain("-- popup --", phone.Do("set Port 4321", "set Server 2", "outside"));
             new Phone.Phone().Start();
             Assert.Equal("demo.syncserver.example", Config.IPAddressGateway);
         }

@@ -30,14 +30,14 @@ namespace Rg.Plugins.Popup.Pages
         protected virtual Task OnDisappearingAnimationEndAsync() => Task.CompletedTask;
 
         /// <summary>
-        /// A tap outside the popup. False lets the tap dismiss the popup; true means the page
-        /// handled it and stays until it closes itself.
+        /// A tap outside the popup. True lets the tap dismiss the popup; false keeps it open
+        /// until it closes itself.
         /// </summary>
-        protected virtual bool OnBackgroundClicked() => false;
+        protected virtual bool OnBackgroundClicked() => true;
 
         public async Task SendBackgroundClick()
         {
-            if (!OnBackgroundClicked())
+            if (OnBackgroundClicked())
                 await PopupNavigation.Instance.RemovePageAsync(this);
         }
 

@@ -164,10 +164,10 @@ namespace ElraVia.Pages
             // Tapping outside the popup runs the same save-and-close path as the button. Both
             // arguments are null, so Config_Clicked must never read sender or e.
             Config_Clicked(null, null);
-            // Returning true keeps the default background dismissal from closing the popup, so it
-            // only closes through PopAsync after saving. If the port fails to parse, the popup
-            // stays open with the alert.
-            return true;
+            // Returning false keeps the library from closing the popup, so it only closes through
+            // PopAsync after saving. If the port fails to parse, the popup stays open with the
+            // alert.
+            return false;
         }
 
         #endregion
