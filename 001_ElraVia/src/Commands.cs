@@ -33,12 +33,12 @@ namespace ElraVia
 
 					networkAccess.WriteStringToNetwork(Config.DeviceId + "=1");
 
+					var zipFile = Path.GetTempFileName();
+
 					try
 					{
 						networkAccess.WriteStringToNetwork("AvailableReportsCommand");
 						networkAccess.WriteStringToNetwork(employeeId.ToString());
-
-						var zipFile = Path.GetTempFileName();
 
 						networkAccess.ReceiveFile(zipFile);
 
@@ -55,6 +55,10 @@ namespace ElraVia
 						Logger.CreateLog("getting AvailableReportsCommand");
 						Logger.CreateLog(ex);
 						success = false;
+					}
+					finally
+					{
+						File.Delete(zipFile);
 					}
 
 					// Goodbye is still sent after a failed command, so the session is closed in
@@ -154,9 +158,11 @@ namespace ElraVia
 						// send the parameters
 						networkAccess.WriteStringToNetwork(serializedValues);
 
-						// GetTempFileName creates an empty file. The ".pdf" name built from it is
-						// a different path, used as the download target.
-						pdfFile = Path.GetTempFileName() + ".pdf";
+						// GetTempFileName creates an empty file, deleted here. The ".pdf" name built
+						// from it is a different path, used as the download target.
+						var tempFile = Path.GetTempFileName();
+						pdfFile = tempFile + ".pdf";
+						File.Delete(tempFile);
 						// A result of 0 counts as no file received.
 						if (networkAccess.ReceiveFile(pdfFile) == 0)
 						{

@@ -50,9 +50,9 @@ namespace ElraVia
 		public static char[] ExtraPropertySeparator = new char[] { '=' };
 
 		/// <summary>
-		/// Returns null on success or a short error message. Products are loaded before either
-		/// transfer result is checked, so a failed customer transfer still leaves fresh product
-		/// data in memory.
+		/// Returns null on success or a short error message; connection and archive errors are
+		/// thrown. Products are loaded before either transfer result is checked, so a failed
+		/// customer transfer still leaves fresh product data in memory.
 		/// </summary>
 		public static string DownloadData()
 		{
@@ -417,9 +417,7 @@ namespace ElraVia
 							readingData = 60;
 							break;
 						case "Lot":
-							// The lot table clears the inventory-site list, not a list of its own,
-							// so the order of tables in the file matters for what survives.
-							InventorySite.Clear(0);
+							ProductLotHistory.Clear(0);
 							reader.ReadLine();
 							readingData = 61;
 							break;
@@ -689,9 +687,9 @@ namespace ElraVia
 
 				ProductLotHistory p = new ProductLotHistory();
 				p.ProductIdH = Convert.ToInt32(currentrow[0], CultureInfo.InvariantCulture);
-				// This date is parsed with the device's installed UI culture, not the invariant
-				// one, so the server's date format must match the device locale.
-				p.CountedDate = Convert.ToDateTime(currentrow[1], CultureInfo.InstalledUICulture);
+				// The date is read in the invariant culture, like every other server value, so the
+				// device locale does not change it.
+				p.CountedDate = Convert.ToDateTime(currentrow[1], CultureInfo.InvariantCulture);
 
 				if (currentrow.Length > 2)
 				{
@@ -747,9 +745,9 @@ namespace ElraVia
 				{
 					try
 					{
-						// The site fields from here on use the installed UI culture, so a decimal
-						// comma or point in coordinates depends on device settings. Parse failures
-						// fall back to false or 0.
+						// Latitude, longitude and the parent site are read in the invariant culture,
+						// as the server writes them, whatever the device locale. Parse failures fall
+						// back to false or 0.
 						s.CreatedLocaly = Convert.ToBoolean(currentrow[3], CultureInfo.InstalledUICulture);
 					}
 					catch
@@ -764,7 +762,7 @@ namespace ElraVia
 				{
 					try
 					{
-						s.Latitude = Convert.ToDecimal(currentrow[4], CultureInfo.InstalledUICulture);
+						s.Latitude = Convert.ToDecimal(currentrow[4], CultureInfo.InvariantCulture);
 					}
 					catch
 					{
@@ -778,7 +776,7 @@ namespace ElraVia
 				{
 					try
 					{
-						s.Longitude = Convert.ToDecimal(currentrow[5], CultureInfo.InstalledUICulture);
+						s.Longitude = Convert.ToDecimal(currentrow[5], CultureInfo.InvariantCulture);
 					}
 					catch
 					{
@@ -806,7 +804,7 @@ namespace ElraVia
 				{
 					try
 					{
-						s.ParentSiteId = Convert.ToInt32(currentrow[7], CultureInfo.InstalledUICulture);
+						s.ParentSiteId = Convert.ToInt32(currentrow[7], CultureInfo.InvariantCulture);
 					}
 					catch
 					{
@@ -941,8 +939,8 @@ namespace ElraVia
 
 		/// <summary>
 		/// Every entry in the archive is written to the same target file, so only the last entry's
-		/// content remains. Errors are logged and swallowed, so the caller then reads whatever file
-		/// is on disk.
+		/// content remains. Errors are logged and rethrown, so the caller never reads a stale file
+		/// as fresh data.
 		/// </summary>
 		public static void UnzipFile(string sourceFile, string targetFile)
 		{
@@ -979,6 +977,7 @@ namespace ElraVia
 			catch (Exception ex)
 			{
 				Logger.CreateLog(ex);
+				throw;
 			}
 		}
 

@@ -15,5 +15,11 @@ namespace ElraVia
 		{
 			history.Add(lot);
 		}
+
+		public static void Clear(int count)
+		{
+			history.Clear();
+			history.Capacity = count;
+		}
 	}
 }

@@ -1,7 +1,10 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using ElraVia.Classes;
+using ICSharpCode.SharpZipLib.Zip;
 using Xunit;
 
 namespace ElraVia.Tests
@@ -24,13 +27,25 @@ namespace ElraVia.Tests
                 "Category", "2", "10|Juices|0", "11|Cold juices|x",
                 "Product", "2", "5|Tea", "x|Broken",
                 "Vendor", "1", "3|Fresh Farms|V-3||||true|12.5",
-                "InventorySites", "1", "4|Main|W-1",
+                "InventorySites", "1", "4|Main|W-1|False|51.5|-0.25",
+                "Lot", "1", "5|2026-12-01|L-1",
                 "Client", "2", "1|Shop|Addr|1|||||C1|10.5|2", "2|Short|Addr",
                 "ReportCategoryReport", "1|7|100",
                 "ReportCategory", "7|Sales|0",
                 "Report", "100|Summary|Desc", "101|Loose|No category");
-            DataAccess.LoadData(file);
-            DataAccess.LoadData(file);
+            // The phone's locale writes decimals with a comma; the server's data does not.
+            var deviceLocale = typeof(CultureInfo).GetField("s_userDefaultCulture", BindingFlags.NonPublic | BindingFlags.Static);
+            var previous = deviceLocale.GetValue(null);
+            deviceLocale.SetValue(null, new CultureInfo("de-DE"));
+            try
+            {
+                DataAccess.LoadData(file);
+                DataAccess.LoadData(file);
+            }
+            finally
+            {
+                deviceLocale.SetValue(null, previous);
+            }
 
             Assert.Equal(new[] { "Ann" }, Salesman.List.Select(x => x.Name));
             Assert.Equal(new[] { "Damaged" }, Reason.Reasons.Select(x => x.Description));
@@ -38,7 +53,8 @@ namespace ElraVia.Tests
             Assert.Equal(new[] { "Tea" }, Product.Products.Select(x => x.Name));
             var vendor = Assert.Single(Vendor.VendorList);
             Assert.True(vendor.Name == "Fresh Farms" && vendor.IsActive && vendor.OpenBalance == 12.5m);
-            Assert.Equal(new[] { "Main" }, InventorySite.InventorySiteList.Select(x => x.Name));
+            var site = Assert.Single(InventorySite.InventorySiteList);
+            Assert.True(site.Name == "Main" && site.Latitude == 51.5m && site.Longitude == -0.25m);
             var client = Assert.Single(Client.Clients);
             Assert.True(client.ClientName == "Shop" && client.OpenBalance == 10.5 && client.CategoryId == 2);
             Assert.Equal("Sales", Assert.Single(ReportCategory.ReportCategories).Name);
@@ -87,6 +103,7 @@ namespace ElraVia.Tests
 
             Assert.Equal(File.ReadAllText(source), File.ReadAllText(target));
             Assert.Throws<FileNotFoundException>(() => DataAccess.ZipFile(source + ".missing", zip, 6, 10240));
+            Assert.Throws<ZipException>(() => DataAccess.UnzipFile(source, target));
         }
 
         [Fact]

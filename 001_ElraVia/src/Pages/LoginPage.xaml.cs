@@ -89,7 +89,17 @@ namespace ElraVia.Pages
 				return;
 			}
 
-			DataAccess.DownloadData();
+			try
+			{
+				DataAccess.DownloadData();
+			}
+			catch (Exception ex)
+			{
+				Logger.CreateLog(ex);
+				loadingBtn.IsBusy = false;
+				await DisplayAlert("Error", "Error downloading data.", "OK");
+				return;
+			}
 
 			Config.VendorId = item.Id;			
 			Config.SaveSettings();
@@ -162,6 +172,7 @@ namespace ElraVia.Pages
 			catch (Exception ex)
 			{
 				Logger.CreateLog(ex);
+				await DisplayAlert("Error", "The log could not be sent.", "OK");
 			}
 		}
 	}
