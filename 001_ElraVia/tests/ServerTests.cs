@@ -74,6 +74,7 @@ namespace ElraVia.Tests
             Assert.Contains("Salesman: *Totals, All Salesmen, John Smith, Peter Brown", screen);
             Assert.Contains("FromDate: " + DateTime.Today.ToString("yyyy-MM-dd"), screen);
             Assert.Contains("Detailed: off", screen);
+            Assert.Contains("Category: Totals, *All Categories, Juices, Water", phone.Do("back", "tap Customer Balances"));
 
             screen = phone.Do("back", "back", "tap Administration", "tap Selections");
             Assert.Contains("Customer: *All Customers, Corner Shop, Main Street Market, Harbour Deli", screen);
@@ -95,6 +96,7 @@ namespace ElraVia.Tests
             Assert.Contains("Parameter Top must be of type Integer", phone.Do("back", "back", "back", "tap Inventory", "tap Product Movement", "set Top 12a", "tap Generate PDF"));
             Assert.Contains("Report Stock Forecast could not be load", phone.Do("answer OK", "back", "tap Stock Forecast", "tap Generate PDF"));
             Assert.Contains("Stock on Hand", PdfText(phone.Do("answer OK", "back", "tap Stock on Hand", "tap Generate PDF")));
+            Assert.Contains("SalesmanRoleId: 0", PdfText(phone.Do("back", "back", "tap Payments", "tap Generate PDF")));
         }
 
         [Fact]
@@ -122,6 +124,7 @@ namespace ElraVia.Tests
             var pdf = PdfText(phone.Do("tap Generate PDF"));
             Assert.Contains("CustomerIds: 1,2,3 (Corner Shop, Main Street Market, Harbour Deli)", pdf);
             Assert.Contains("MethodofPaymentIds: Cash,Check,CreditCard", pdf);
+            Assert.Contains("OrderStatusIds: 1,2,3", pdf);
         }
     }
 }

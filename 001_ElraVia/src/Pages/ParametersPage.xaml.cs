@@ -30,11 +30,6 @@ namespace ElraVia.Pages
         /// Holds the vendor's "salesmen" extra field once a salesman picker has been built.
         /// </summary>
         string salesmanIds = string.Empty;
-        /// <summary>
-        /// "Totals" entries for several picker kinds are added to this collection, which is never
-        /// shown or read.
-        /// </summary>
-        ObservableCollection<PickerCell> salesmen = new ObservableCollection<PickerCell>();
 
         /// <summary>
         /// This constructor builds no table or button, so it shows an empty page.
@@ -234,7 +229,7 @@ namespace ElraVia.Pages
 
                         if (param.Item3.ToLower().Contains("totals"))
                         {
-                            salesmen.Add(new PickerCell { Name = "Totals", Id = -1 });
+                            categoryReportCell.Add(new PickerCell { Name = "Totals", Id = -1 });
                         }
 
                         // "All" is always added with Id 0 here. The default selection below relies
@@ -271,7 +266,7 @@ namespace ElraVia.Pages
 
                         if (param.Item3.ToLower().Contains("totals"))
                         {
-                            salesmen.Add(new PickerCell { Name = "Totals", Id = -1 });
+                            categoryReportCell.Add(new PickerCell { Name = "Totals", Id = -1 });
                         }
 
                         categoryReportCell.Add(new PickerCell { Name = "All Reasons", Id = 0 });
@@ -306,12 +301,11 @@ namespace ElraVia.Pages
 
                         if (param.Item3.ToLower().Contains("totals"))
                         {
-                            salesmen.Add(new PickerCell { Name = "Totals", Id = -1 });
+                            categoryReportCell.Add(new PickerCell { Name = "Totals", Id = -1 });
                         }
 
-                        // "All Customers" is added only when the description mentions "all".
-                        // Otherwise the first customer is preselected, or null when there are no
-                        // customers.
+                        // "All Customers" is added only when the description mentions "all". The
+                        // first entry is preselected, or null when the list is empty.
                         if (param.Item3.ToLowerInvariant().Contains("all"))
                         {
                             categoryReportCell.Add(new PickerCell { Name = "All Customers", Id = 0 });
@@ -348,7 +342,7 @@ namespace ElraVia.Pages
 
                         if (param.Item3.ToLower().Contains("totals"))
                         {
-                            salesmen.Add(new PickerCell { Name = "Totals", Id = -1 });
+                            categoryReportCell.Add(new PickerCell { Name = "Totals", Id = -1 });
                         }
 
                         categoryReportCell.Add(new PickerCell { Name = "All Products", Id = 0 });
@@ -383,7 +377,7 @@ namespace ElraVia.Pages
 
                         if (param.Item3.ToLower().Contains("totals"))
                         {
-                            salesmen.Add(new PickerCell { Name = "Totals", Id = -1 });
+                            itemsSources.Add(new PickerCell { Name = "Totals", Id = -1 });
                         }
                         if (param.Item3.ToLowerInvariant().Contains("all"))
                         {
@@ -465,7 +459,7 @@ namespace ElraVia.Pages
 
                         if (param.Item3.ToLower().Contains("totals"))
                         {
-                            salesmen.Add(new PickerCell { Name = "Totals", Id = -1 });
+                            categoryReportCell.Add(new PickerCell { Name = "Totals", Id = -1 });
                         }
                         // Only the phrase "all vendors" adds the Id 0 entry, not just "all".
                         if (param.Item3.ToLowerInvariant().Contains("all vendors"))
@@ -504,7 +498,7 @@ namespace ElraVia.Pages
 
                         if (param.Item3.ToLower().Contains("totals"))
                         {
-                            salesmen.Add(new PickerCell { Name = "Totals", Id = -1 });
+                            categoryReportCell.Add(new PickerCell { Name = "Totals", Id = -1 });
                         }
                         // The phrase must be "all method of payment" exactly, in any case, to add
                         // the Id 0 entry.
@@ -549,7 +543,7 @@ namespace ElraVia.Pages
 
                         if (param.Item3.ToLower().Contains("totals"))
                         {
-                            salesmen.Add(new PickerCell { Name = "Totals", Id = -1 });
+                            categoryReportCell.Add(new PickerCell { Name = "Totals", Id = -1 });
                         }
                         if (param.Item3.ToLowerInvariant().Contains("all payment status"))
                         {
@@ -588,7 +582,7 @@ namespace ElraVia.Pages
 
                         if (param.Item3.ToLower().Contains("totals"))
                         {
-                            salesmen.Add(new PickerCell { Name = "Totals", Id = -1 });
+                            categoryReportCell.Add(new PickerCell { Name = "Totals", Id = -1 });
                         }
 
                         EnumeratorHelper.FillEnumeratorList<UserType>();
@@ -623,7 +617,7 @@ namespace ElraVia.Pages
 
                         if (param.Item3.ToLower().Contains("totals"))
                         {
-                            salesmen.Add(new PickerCell { Name = "Totals", Id = -1 });
+                            categoryReportCell.Add(new PickerCell { Name = "Totals", Id = -1 });
                         }
 
                         EnumeratorHelper.FillEnumeratorList<TypeTransaction>();
@@ -771,7 +765,7 @@ namespace ElraVia.Pages
 
                         picker.UsePickToClose = false;
                         picker.KeepSelectedUntilBack = true;
-                        picker.MaxSelectedNumber = Employee.Employees.Count() + 1;
+                        picker.MaxSelectedNumber = Classes.Category.Categories.Count() + 1;
                         picker.DisplayMember = "Name";
                         // Set the cell's ItemsSource to the original array.
                         picker.ItemsSource = pickerItems;
@@ -1227,12 +1221,14 @@ namespace ElraVia.Pages
                             valid = false;
                             for (int j = 0; j < range.Length; j++)
                             {
-                                // A status whose name contains "all" always passes. Every part of
-                                // a dash segment must be an integer, otherwise Convert.ToInt32
-                                // throws.
+                                // A status whose name contains "all" always passes, as does every
+                                // id from one part up to the next, so "1-3" takes 1, 2 and 3. Every
+                                // part of a dash segment must be an integer, otherwise
+                                // Convert.ToInt32 throws.
                                 if (
                                     status.Name.ToLower().Contains("all") ||
-                                    status.Id == Convert.ToInt32(range[j]))
+                                    status.Id == Convert.ToInt32(range[j]) ||
+                                    (j > 0 && status.Id > Convert.ToInt32(range[j - 1]) && status.Id < Convert.ToInt32(range[j])))
                                 {
                                     valid = true;
                                     break;
@@ -1912,7 +1908,7 @@ namespace ElraVia.Pages
                             }
                         }
                     }
-                    else if (pickerCell.Title.ToLower() == "user")
+                    else if (pickerCell.Title.ToLower() == "user" || parameters[i].Item1.ToLowerInvariant() == "salesmanroleid")
                     {
                         if (pickerCell.SelectedItems.Count == 0)
                         {
