@@ -46,8 +46,8 @@ namespace ElraVia
 						// The server sends one more line after the data file. "1" enables
 						// ViewAllSalesmen, which is saved. This read must come after the file is
 						// received.
-						var viewAllSalemen = networkAccess.ReadStringFromNetwork();
-						Config.ViewAllSalesmen = viewAllSalemen == "1";
+						var viewAllSalesmen = networkAccess.ReadStringFromNetwork();
+						Config.ViewAllSalesmen = viewAllSalesmen == "1";
 						Config.SaveSettings();
 					}
 					catch (Exception ex)
@@ -128,8 +128,6 @@ namespace ElraVia
 		/// </summary>
 		public static string ExecuteGetPdfReportCommand(int reportId, List<Tuple<string, object>> values)
 		{
-			var returnStr = string.Empty;
-
 			try
 			{
 				using (var networkAccess = new NetAccess())
@@ -141,8 +139,6 @@ namespace ElraVia
 					var deviceId = deviceInfo.DeviceUniqueId();
 
 					networkAccess.WriteStringToNetwork(deviceId + "=0");
-
-					var platform = Device.RuntimePlatform.ToString();
 
 					string pdfFile;
 
@@ -185,7 +181,7 @@ namespace ElraVia
 			{
 				Logger.CreateLog("getting ExecuteReportCommand");
 				Logger.CreateLog(ex);
-				return returnStr;
+				return string.Empty;
 			}
 		}
 
@@ -342,7 +338,7 @@ namespace ElraVia
 				string line;
 				while ((line = reader.ReadLine()) != null)
 				{
-					var strs = line.Split('\u0014');
+					var strs = line.Split(DataAccess.DataLineSplitter);
 
 					var salesmanId = Convert.ToInt32(strs[0], CultureInfo.InvariantCulture);
 					var name = strs[1];
@@ -369,15 +365,15 @@ namespace ElraVia
 		/// Each line needs id, name, password and roles. Id and roles are parsed with the invariant
 		/// culture, e.g. "12". A missing field throws.
 		/// </summary>
-		static void LoadEmployees(string orderFile)
+		static void LoadEmployees(string employeesFile)
 		{
 			Employee.Employees.Clear();
-			using (StreamReader reader = new StreamReader(orderFile))
+			using (StreamReader reader = new StreamReader(employeesFile))
 			{
 				string line;
 				while ((line = reader.ReadLine()) != null)
 				{
-					var strs = line.Split('\u0014');
+					var strs = line.Split(DataAccess.DataLineSplitter);
 
 					var salesmanId = Convert.ToInt32(strs[0], CultureInfo.InvariantCulture);
 					var name = strs[1];
