@@ -30,9 +30,9 @@ namespace ElraVia
 		static int ClientCommentIndex = 4;
 		static int ClientContactNameIndex = 5;
 		static int ClientContactPhoneIndex = 6;
-		static int ClientOriginalId = 8;
+		static int ClientOriginalIdIndex = 8;
 		static int ClientOpenBalanceIndex = 9;
-		static int ClientCategoryId = 10;
+		static int ClientCategoryIdIndex = 10;
 		static int ClientOverCreditLimitIndex = 11;
 		static int ClientExtraFieldsIndex = 12;
 		static int ClientTaxRateIndex = 15;
@@ -62,10 +62,7 @@ namespace ElraVia
 				using (NetAccess net = new NetAccess())
 				{
 					string tempReadingCompressedFileC = Path.Combine(Config.DataPath, "reading_fileC.zip");
-					string tempReadingCompressedFileClientStore = Config.ClientStoreFile;
-
 					string tempReadingCompressedFileP = Path.Combine(Config.DataPath, "reading_fileP.zip");
-					string tempReadingCompressedFileProductStore = Config.ProductStoreFile;
 
 					net.OpenConnection();
 
@@ -73,31 +70,29 @@ namespace ElraVia
 					net.WriteStringToNetwork(Config.DeviceId + "=1");
 					net.WriteStringToNetwork("Clients");
 					net.WriteStringToNetwork(Config.VendorId.ToString(CultureInfo.InvariantCulture));
-					// ReceiveFile reporting 0 is stored as "got", yet a true value is then treated
-					// as an error below. Keep the comparison and the checks together if either is
-					// touched.
-					bool gotClientFile = net.ReceiveFile(tempReadingCompressedFileC) == 0;
+					// ReceiveFile returns 0 when the server sent no file.
+					bool noClientFile = net.ReceiveFile(tempReadingCompressedFileC) == 0;
 
 					net.WriteStringToNetwork("Products");
-					bool gotProdFile = net.ReceiveFile(tempReadingCompressedFileP) == 0;
+					bool noProductFile = net.ReceiveFile(tempReadingCompressedFileP) == 0;
 
 					// The unzipped file also serves as the stored copy that Initialize reloads on
 					// the next start.
-					UnzipFile(tempReadingCompressedFileP, tempReadingCompressedFileProductStore);
+					UnzipFile(tempReadingCompressedFileP, Config.ProductStoreFile);
 					LoadData(Config.ProductStoreFile);
 					File.Delete(tempReadingCompressedFileP);
 
-					if (gotClientFile)
+					if (noClientFile)
 					{
 						return "error downloading customers";
 					}
 
-					if (gotProdFile)
+					if (noProductFile)
 					{
 						return "error downloading products";
 					}
 
-					UnzipFile(tempReadingCompressedFileC, tempReadingCompressedFileClientStore);
+					UnzipFile(tempReadingCompressedFileC, Config.ClientStoreFile);
 					LoadData(Config.ClientStoreFile);
 					File.Delete(tempReadingCompressedFileC);
 				}
@@ -275,9 +270,9 @@ namespace ElraVia
 			try
 			{
 				// The row must reach at least the category column. A row of exactly
-				// ClientCategoryId columns passes this check but then throws when reading that
+				// ClientCategoryIdIndex columns passes this check but then throws when reading that
 				// column, and is logged and dropped by the catch below.
-				if (currentrow.Length < ClientCategoryId) 
+				if (currentrow.Length < ClientCategoryIdIndex) 
 				{
 					Logger.CreateLog("Invalid client row " + Concatenate(currentrow));
 					return;
@@ -291,9 +286,9 @@ namespace ElraVia
 				c.Comment = currentrow[ClientCommentIndex];
 				c.ContactName = currentrow[ClientContactNameIndex];
 				c.ContactPhone = currentrow[ClientContactPhoneIndex];
-				c.OriginalId = currentrow[ClientOriginalId];
+				c.OriginalId = currentrow[ClientOriginalIdIndex];
 				c.OpenBalance = Convert.ToDouble(currentrow[ClientOpenBalanceIndex], CultureInfo.InvariantCulture);
-				c.CategoryId = Convert.ToInt32(currentrow[ClientCategoryId], CultureInfo.InvariantCulture);
+				c.CategoryId = Convert.ToInt32(currentrow[ClientCategoryIdIndex], CultureInfo.InvariantCulture);
 				// Columns from the credit flag onward are optional, so shorter rows from older
 				// server data still load with defaults.
 				if (currentrow.Length > ClientOverCreditLimitIndex)
@@ -363,12 +358,12 @@ namespace ElraVia
 		{
 			using (StreamReader reader = new StreamReader(dataFile))
 			{
-				string furtherRow;
+				string line;
 				int readingData = -1;
 
-				while ((furtherRow = reader.ReadLine()) != null)
+				while ((line = reader.ReadLine()) != null)
 				{
-					switch (furtherRow)
+					switch (line)
 					{
 						case "EndOfTable":
 							readingData = -10;
@@ -429,41 +424,41 @@ namespace ElraVia
 						default:
 							// Rows are split on DataLineSplitter. A row before any header falls
 							// through with state -1 and is ignored.
-							string[] temp = furtherRow.Split(DataLineSplitter);
+							string[] row = line.Split(DataLineSplitter);
 							switch (readingData)
 							{
 								case 1:
-									CreateReportCategoryReport(temp);
+									CreateReportCategoryReport(row);
 									break;
 								case 2:
-									CreateReportCategory(temp);
+									CreateReportCategory(row);
 									break;
 								case 3:
-									CreateReport(temp);
+									CreateReport(row);
 									break;
 								case 56:
-									CreateSalesman(temp);
+									CreateSalesman(row);
 									break;
 								case 57:
-									CreateReason(temp);
+									CreateReason(row);
 									break;
 								case 58:
-									CreateCategory(temp);
+									CreateCategory(row);
 									break;
 								case 59:
-									CreateProducts(temp);
+									CreateProducts(row);
 									break;
 								case 60:
-									CreateInventorySite(temp);
+									CreateInventorySite(row);
 									break;
 								case 61:
-									CreateProductLotHistory(temp);
+									CreateProductLotHistory(row);
 									break;
 								case 62:
-									CreateVendor(temp);
+									CreateVendor(row);
 									break;
 								case 20:
-									CreateClient(temp);
+									CreateClient(row);
 									break;
 							}
 
@@ -1017,12 +1012,12 @@ namespace ElraVia
 		/// Each property must contain '='. Text without it makes parts[1] throw. Any extra '=' in a
 		/// value cuts the value off at the second one, so "k=a=b" keeps only "a".
 		/// </summary>
-		public static List<KeyValuePairWritable<string, string>> ExplodeExtraProperties(string ExtraFields)
+		public static List<KeyValuePairWritable<string, string>> ExplodeExtraProperties(string extraFields)
 		{
 			var list = new List<KeyValuePairWritable<string, string>>();
-			if (!string.IsNullOrEmpty(ExtraFields))
+			if (!string.IsNullOrEmpty(extraFields))
 			{
-				string[] properties = ExtraFields.Split(ExtraPropertiesSeparator);
+				string[] properties = extraFields.Split(ExtraPropertiesSeparator);
 				foreach (string property in properties)
 				{
 					string[] parts = property.Split(ExtraPropertySeparator);
