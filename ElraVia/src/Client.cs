@@ -56,16 +56,16 @@ namespace ElraVia
 					}
 
 					extraProperties = new List<Tuple<string, string>>();
-					var p = ExtraPropertiesAsString.Split(DataAccess.ExtraPropertiesSeparator);
-					if (p.Length > 0)
+					var properties = ExtraPropertiesAsString.Split(DataAccess.ExtraPropertiesSeparator);
+					if (properties.Length > 0)
 					{
-						foreach (var str in p)
+						foreach (var property in properties)
 						{
 							// Entries that do not split into exactly two parts are dropped without
 							// notice.
-							string[] vv = str.Split(DataAccess.ExtraPropertySeparator);
-							if (vv.Length == 2)
-								extraProperties.Add(new Tuple<string, string>(vv[0], vv[1]));
+							string[] parts = property.Split(DataAccess.ExtraPropertySeparator);
+							if (parts.Length == 2)
+								extraProperties.Add(new Tuple<string, string>(parts[0], parts[1]));
 						}
 					}
 				}
@@ -93,14 +93,14 @@ namespace ElraVia
 					}
 
 					nonvisibleExtraProperties = new List<Tuple<string, string>>();
-					var p = NonVisibleExtraPropertiesAsString.Split(DataAccess.ExtraPropertiesSeparator);
-					if (p.Length > 0)
+					var properties = NonVisibleExtraPropertiesAsString.Split(DataAccess.ExtraPropertiesSeparator);
+					if (properties.Length > 0)
 					{
-						foreach (var str in p)
+						foreach (var property in properties)
 						{
-							string[] vv = str.Split(DataAccess.ExtraPropertySeparator);
-							if (vv.Length == 2)
-								nonvisibleExtraProperties.Add(new Tuple<string, string>(vv[0], vv[1]));
+							string[] parts = property.Split(DataAccess.ExtraPropertySeparator);
+							if (parts.Length == 2)
+								nonvisibleExtraProperties.Add(new Tuple<string, string>(parts[0], parts[1]));
 						}
 					}
 				}

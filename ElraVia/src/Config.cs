@@ -29,7 +29,7 @@ namespace ElraVia
 		static string VendorNameKey = "VendorName";
 		static string PortKey = "Port";
 		static string IPAddressGatewayKey = "IPAddressGateway";
-		static string iPAddressGateway;
+		static string ipAddressGateway;
 		static string LanKey = "LanKey";
 		static string SSIDKey = "SSIDKey";
 		static string AuthorizationFailedKey = "AuthorizationFailedKey";
@@ -52,10 +52,10 @@ namespace ElraVia
 		/// </summary>
 		public static string IPAddressGateway
 		{
-			get => iPAddressGateway;
+			get => ipAddressGateway;
 			set
 			{
-				iPAddressGateway = value; IsTest = string.Compare(IPAddressGateway, "testgateway.example", StringComparison.OrdinalIgnoreCase) == 0;
+				ipAddressGateway = value; IsTest = string.Compare(IPAddressGateway, "testgateway.example", StringComparison.OrdinalIgnoreCase) == 0;
 			}
 		}
 		public static string LanAddress { get; set; }
@@ -180,7 +180,7 @@ namespace ElraVia
 			// and outside it.
 			if (string.IsNullOrEmpty(LanAddress))
 			{
-				LanAddress = iPAddressGateway;
+				LanAddress = ipAddressGateway;
 			}
 
 			// No vendor id, vendor name or gateway is taken as a first run, and built-in demo
@@ -195,7 +195,7 @@ namespace ElraVia
 				VendorName = "Elmetro test client";
 				Port = 9999;
 				IPAddressGateway = "app.gateway.example";
-				LanAddress = iPAddressGateway;
+				LanAddress = ipAddressGateway;
 				SSID = "";
 				UseScanner = false;
 				Round = 2;

@@ -27,7 +27,7 @@ namespace ElraVia
         {
             // The circle button's binding context is the row's ReportViewModel; its Tag is the report.
             var report = ((sender as Button).BindingContext as ViewModels.ReportViewModel).Tag;
-            (Prism.PrismApplicationBase.Current as Application).MainPage.DisplayAlert("Description", report.Description, "OK");
+            PrismApplicationBase.Current.MainPage.DisplayAlert("Description", report.Description, "OK");
         }
     }
 }

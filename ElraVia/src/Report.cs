@@ -20,8 +20,7 @@ namespace ElraVia
 		/// </summary>
 		public static List<Report> GetReports(int category)
 		{
-			var r = reports.Where(x => x.CategoryId == category);
-			return r.ToList();
+			return reports.Where(x => x.CategoryId == category).ToList();
 		}
 
 		public static void Add(Report report)

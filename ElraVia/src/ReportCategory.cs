@@ -36,8 +36,7 @@ namespace ElraVia
 		/// </summary>
 		public static ReportCategory Find(int reportCategoryId)
 		{
-			var r = (from x in ReportCategories where x.ReportCategoryId == reportCategoryId select x).FirstOrDefault();
-			return r;
+			return (from x in ReportCategories where x.ReportCategoryId == reportCategoryId select x).FirstOrDefault();
 		}
 
 		/// <summary>

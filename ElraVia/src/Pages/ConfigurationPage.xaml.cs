@@ -29,7 +29,7 @@ namespace ElraVia.Pages
 				},
 
 			};
-			((ListView)listView).ItemsSource = itemSource;
+			listView.ItemsSource = itemSource;
 		}
 	}
 }

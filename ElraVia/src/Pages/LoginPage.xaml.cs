@@ -32,19 +32,19 @@ namespace ElraVia.Pages
 			loadingBtn.VerticalOptions = LayoutOptions.EndAndExpand;
 			LoginLayout.Children.Add(loadingBtn);
 
-			var cell1 = new EntryCell
+			var serverCell = new EntryCell
 			{
 				Title = "Server"
 			};
 
-			var cell2 = new EntryCell
+			var portCell = new EntryCell
 			{
 				Title = "Port"
 			};
 
 			var items = new List<EntryCell>
 			{
-				cell1, cell2,
+				serverCell, portCell,
 			};
 		}
 
@@ -165,7 +165,7 @@ namespace ElraVia.Pages
 
 				await Email.ComposeAsync(message);
 			}
-			catch (FeatureNotSupportedException fbsEx)
+			catch (FeatureNotSupportedException)
 			{
 				await DisplayAlert("Error", "This device is not enabled to send mails.", "OK");
 			}

@@ -25,11 +25,11 @@ namespace ElraVia.Pages
         /// </summary>
         private void Handle_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-            var tItem = e.Item as TextCell;
-            if (tItem == null)
+            var item = e.Item as TextCell;
+            if (item == null)
                 return;
 
-            if (tItem.Text == "Configuration")
+            if (item.Text == "Configuration")
             {
                 Navigation.PushModalAsync(new ConfigurationPage());
             }
