@@ -1185,12 +1185,9 @@ namespace ElraVia.Pages
             if (!description.Contains('#'))
                 return description;
 
-            var result = string.Empty;
-
             var indexOfHash = description.IndexOf('#');
 
-            result = description.Substring(0, indexOfHash);
-            return result;
+            return description.Substring(0, indexOfHash);
         }
 
         /// <summary>
@@ -1268,64 +1265,60 @@ namespace ElraVia.Pages
         /// changing the matching Title comparison there as well. Otherwise that picker's value is
         /// silently left out of the request.
         /// </summary>
-        string GetName(string item1, string item3)
+        string GetName(string name, string description)
         {
-            if (item1.ToLowerInvariant() == "salesmanid" || item1.ToLowerInvariant() == "salesmanids")
+            if (name.ToLowerInvariant() == "salesmanid" || name.ToLowerInvariant() == "salesmanids")
             {
                 return "Salesman";
             }
-            else if (item1.ToLowerInvariant() == "categoryid" || item1.ToLowerInvariant() == "categoryids")
+            else if (name.ToLowerInvariant() == "categoryid" || name.ToLowerInvariant() == "categoryids")
             {
                 return "Category";
             }
-            else if (item1.ToLowerInvariant() == "customerid" || item1.ToLowerInvariant() == "customerids")
+            else if (name.ToLowerInvariant() == "customerid" || name.ToLowerInvariant() == "customerids")
             {
                 return "Customer";
             }
-            else if (item1.ToLowerInvariant() == "reasonid")
+            else if (name.ToLowerInvariant() == "reasonid")
             {
                 return "Reason";
             }
-            else if (item1.ToLowerInvariant() == "productid" || item1.ToLowerInvariant() == "productids")
+            else if (name.ToLowerInvariant() == "productid" || name.ToLowerInvariant() == "productids")
             {
                 return "Product";
             }
-            else if (item1.ToLowerInvariant() == "orderstatusid" || item1.ToLowerInvariant() == "orderstatusids")
+            else if (name.ToLowerInvariant() == "orderstatusid" || name.ToLowerInvariant() == "orderstatusids")
             {
                 return "Order Status";
             }
-            else if (item1.ToLowerInvariant() == "inventorysiteid" || item1.ToLowerInvariant() == "inventorysiteids")
+            else if (name.ToLowerInvariant() == "inventorysiteid" || name.ToLowerInvariant() == "inventorysiteids")
             {
                 // The inventory site title can be renamed through the parameter description.
                 // Handle_Clicked accepts any title contained in "inventory site, main site,
                 // damaged site" and sends the title itself as the parameter name.
-                var inventorySiteFilter = "Inventory Site";
-                inventorySiteFilter = RemoveHashDescription(item3, inventorySiteFilter);
-                return inventorySiteFilter;
+                return RemoveHashDescription(description, "Inventory Site");
             }
-            else if (item1.ToLowerInvariant() == "salesmanroleid" || item1.ToLowerInvariant() == "salesmanroleids")
+            else if (name.ToLowerInvariant() == "salesmanroleid" || name.ToLowerInvariant() == "salesmanroleids")
             {
-                var inventorySiteFilter = "User";
-                inventorySiteFilter = RemoveHashDescription(item3, inventorySiteFilter);
-                return inventorySiteFilter;
+                return RemoveHashDescription(description, "User");
             }
-            else if (item1.ToLowerInvariant() == "vendorid" || item1.ToLowerInvariant() == "vendorids")
+            else if (name.ToLowerInvariant() == "vendorid" || name.ToLowerInvariant() == "vendorids")
             {
                 return "Vendor";
             }
-            else if (item1.ToLowerInvariant() == "methodofpaymentid" || item1.ToLowerInvariant() == "methodofpaymentids")
+            else if (name.ToLowerInvariant() == "methodofpaymentid" || name.ToLowerInvariant() == "methodofpaymentids")
             {
                 return "Methods Of Payment";
             }
-            else if (item1.ToLowerInvariant() == "paymentstatusid" || item1.ToLowerInvariant() == "paymentstatusids")
+            else if (name.ToLowerInvariant() == "paymentstatusid" || name.ToLowerInvariant() == "paymentstatusids")
             {
                 return "Payment Status";
             }
-            else if (item1.ToLowerInvariant() == "usertypeid" || item1.ToLowerInvariant() == "usertypeids")
+            else if (name.ToLowerInvariant() == "usertypeid" || name.ToLowerInvariant() == "usertypeids")
             {
                 return "User Type";
             }
-            else if (item1.ToLowerInvariant() == "typetransactionid" || item1.ToLowerInvariant() == "typetransactionids")
+            else if (name.ToLowerInvariant() == "typetransactionid" || name.ToLowerInvariant() == "typetransactionids")
             {
                 return "Run Report With";
             }
@@ -1340,7 +1333,7 @@ namespace ElraVia.Pages
                  (?<=[^A-Z])(?=[A-Z]) |
                  (?<=[A-Za-z])(?=[^A-Za-z])", System.Text.RegularExpressions.RegexOptions.IgnorePatternWhitespace);
 
-                return r.Replace(item1, " ");
+                return r.Replace(name, " ");
             }
         }
 
@@ -1386,8 +1379,8 @@ namespace ElraVia.Pages
                 }
                 else if (cell is DatePickerCell)
                 {
-                    var switchCell = cell as DatePickerCell;
-                    var tuple = new Tuple<string, object>(switchCell.Title, Convert.ToDateTime(switchCell.Date));
+                    var dateCell = cell as DatePickerCell;
+                    var tuple = new Tuple<string, object>(dateCell.Title, dateCell.Date);
                     elements.Add(tuple);
                 }
                 else if (cell is EntryCell)
@@ -1423,7 +1416,7 @@ namespace ElraVia.Pages
                             // The busy state is cleared before returning so the button can be used
                             // again after the alert.
                             generatePdfBtn.IsBusy = false;
-                            DisplayAlert("Alert", $"Parameter {entryCell.Title} must be of type {"Integer"}", "OK");
+                            DisplayAlert("Alert", $"Parameter {entryCell.Title} must be of type Integer", "OK");
                             return;
                         }
                     }
@@ -1432,18 +1425,18 @@ namespace ElraVia.Pages
                         if (string.IsNullOrEmpty(parameterValue))
                             parameterValue = "0";
 
-                        var intRes = 0f;
+                        var floatRes = 0f;
 
-                        if (float.TryParse(parameterValue, out intRes))
+                        if (float.TryParse(parameterValue, out floatRes))
                         {
-                            var tuple = new Tuple<string, object>(entryCell.Title, intRes);
+                            var tuple = new Tuple<string, object>(entryCell.Title, floatRes);
                             elements.Add(tuple);
                         }
 
                         else
                         {
                             generatePdfBtn.IsBusy = false;
-                            DisplayAlert("Alert", $"Parameter {entryCell.Title} must be of type {"Float"}", "OK");
+                            DisplayAlert("Alert", $"Parameter {entryCell.Title} must be of type Float", "OK");
                             return;
                         }
                     }
@@ -1452,18 +1445,18 @@ namespace ElraVia.Pages
                         if (string.IsNullOrEmpty(parameterValue))
                             parameterValue = "0";
 
-                        var intRes = 0.0;
+                        var doubleRes = 0.0;
 
-                        if (double.TryParse(parameterValue, out intRes))
+                        if (double.TryParse(parameterValue, out doubleRes))
                         {
-                            var tuple = new Tuple<string, object>(entryCell.Title, intRes);
+                            var tuple = new Tuple<string, object>(entryCell.Title, doubleRes);
                             elements.Add(tuple);
                         }
 
                         else
                         {
                             generatePdfBtn.IsBusy = false;
-                            DisplayAlert("Alert", $"Parameter {entryCell.Title} must be of type {"Double"}", "OK");
+                            DisplayAlert("Alert", $"Parameter {entryCell.Title} must be of type Double", "OK");
                             return;
                         }
                     }
@@ -1474,7 +1467,7 @@ namespace ElraVia.Pages
                         if (parameterValue == null)
                             parameterValue = "";
 
-                        var tuple = new Tuple<string, object>(entryCell.Title, (object)parameterValue);
+                        var tuple = new Tuple<string, object>(entryCell.Title, parameterValue);
                         elements.Add(tuple);
                     }
                 }
@@ -1823,7 +1816,7 @@ namespace ElraVia.Pages
                                         methodofPaymentIds += ",";
                                     // Names are joined with commas. A name that itself contains a
                                     // comma cannot be told apart from the separator.
-                                    methodofPaymentIds +=item.Name.ToString().Trim();
+                                    methodofPaymentIds +=item.Name.Trim();
                                 }
                             }
 
@@ -1860,7 +1853,7 @@ namespace ElraVia.Pages
                                 {
                                     if (paymentStatusIds.Length > 0)
                                         paymentStatusIds += ",";
-                                    paymentStatusIds += item.Name.ToString().Trim();
+                                    paymentStatusIds += item.Name.Trim();
                                 }
                             }
 
@@ -1886,7 +1879,7 @@ namespace ElraVia.Pages
                         }
                         else
                         {
-                            var paymentStatusIds = string.Empty;
+                            var userTypeIds = string.Empty;
 
                             foreach (PickerCell item in pickerCell.SelectedItems)
                             {
@@ -1895,15 +1888,15 @@ namespace ElraVia.Pages
 
                                 else
                                 {
-                                    if (paymentStatusIds.Length > 0)
-                                        paymentStatusIds += ",";
-                                    paymentStatusIds += item.Name.ToString().Trim();
+                                    if (userTypeIds.Length > 0)
+                                        userTypeIds += ",";
+                                    userTypeIds += item.Name.Trim();
                                 }
                             }
 
-                            if (paymentStatusIds != "-1")
+                            if (userTypeIds != "-1")
                             {
-                                var tuple1 = new Tuple<string, object>("UserTypeIds", paymentStatusIds);
+                                var tuple1 = new Tuple<string, object>("UserTypeIds", userTypeIds);
                                 elements.Add(tuple1);
                             }
                         }
@@ -2065,10 +2058,6 @@ namespace ElraVia.Pages
                         var selectedItems = new ObservableCollection<PickerCell>();
                         foreach (PickerCell item2 in pickerCell.ItemsSource)
                         {
-                            // This collection is built and discarded on every pass and does not
-                            // affect the result.
-                            var item3 = new ObservableCollection<PickerCell>();
-                            item3.Add(item2);
                             if (item2.Id != 0)
                             {
                                 selectedItems.Add(new PickerCell { Name = item2.Name, Id = item2.Id });
