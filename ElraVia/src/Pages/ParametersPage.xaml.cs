@@ -253,7 +253,7 @@ namespace ElraVia.Pages
                     }
                     else if (param.Item1.ToLowerInvariant() == "reasonid")
                     {
-                        var categoryCell = new AiForms.Renderers.PickerCell
+                        var reasonCell = new AiForms.Renderers.PickerCell
                         {
                             Title = GetName(param.Item1, param.Item3),
                             BackgroundColor = GlobalSettings.MainTextColor,
@@ -262,33 +262,33 @@ namespace ElraVia.Pages
                             IconSize = new Size(32, 32),
                             Description = param.Item3,
                         };
-                        var categoryReportCell = new ObservableCollection<PickerCell>();
+                        var reasonReportCell = new ObservableCollection<PickerCell>();
 
                         if (param.Item3.ToLower().Contains("totals"))
                         {
-                            categoryReportCell.Add(new PickerCell { Name = "Totals", Id = -1 });
+                            reasonReportCell.Add(new PickerCell { Name = "Totals", Id = -1 });
                         }
 
-                        categoryReportCell.Add(new PickerCell { Name = "All Reasons", Id = 0 });
-                        foreach (var category in Reason.Reasons)
+                        reasonReportCell.Add(new PickerCell { Name = "All Reasons", Id = 0 });
+                        foreach (var reason in Reason.Reasons)
                         {
-                            categoryReportCell.Add(new PickerCell { Name = category.Description, Id = category.Id });
+                            reasonReportCell.Add(new PickerCell { Name = reason.Description, Id = reason.Id });
                         }
 
-                        categoryCell.UsePickToClose = true;
-                        categoryCell.KeepSelectedUntilBack = true;
-                        categoryCell.MaxSelectedNumber = 1;
-                        categoryCell.DisplayMember = "Name";
+                        reasonCell.UsePickToClose = true;
+                        reasonCell.KeepSelectedUntilBack = true;
+                        reasonCell.MaxSelectedNumber = 1;
+                        reasonCell.DisplayMember = "Name";
                         // Set the cell's ItemsSource to the original array.
-                        categoryCell.ItemsSource = categoryReportCell;
-                        categoryCell.SelectedItems = new ObservableCollection<PickerCell>() { categoryReportCell.First(x => x.Id == 0) };
-                        section.Add(categoryCell);
+                        reasonCell.ItemsSource = reasonReportCell;
+                        reasonCell.SelectedItems = new ObservableCollection<PickerCell>() { reasonReportCell.First(x => x.Id == 0) };
+                        section.Add(reasonCell);
 
-                        parameterCell.ParamView = categoryCell;
+                        parameterCell.ParamView = reasonCell;
                     }
                     else if (param.Item1.ToLowerInvariant() == "customerid")
                     {
-                        var categoryCell = new AiForms.Renderers.PickerCell
+                        var customerCell = new AiForms.Renderers.PickerCell
                         {
                             Title = GetName(param.Item1, param.Item3),
                             BackgroundColor = GlobalSettings.MainTextColor,
@@ -297,39 +297,39 @@ namespace ElraVia.Pages
                             IconSize = new Size(32, 32),
                             Description = param.Item3,
                         };
-                        var categoryReportCell = new ObservableCollection<PickerCell>();
+                        var customerReportCell = new ObservableCollection<PickerCell>();
 
                         if (param.Item3.ToLower().Contains("totals"))
                         {
-                            categoryReportCell.Add(new PickerCell { Name = "Totals", Id = -1 });
+                            customerReportCell.Add(new PickerCell { Name = "Totals", Id = -1 });
                         }
 
                         // "All Customers" is added only when the description mentions "all". The
                         // first entry is preselected, or null when the list is empty.
                         if (param.Item3.ToLowerInvariant().Contains("all"))
                         {
-                            categoryReportCell.Add(new PickerCell { Name = "All Customers", Id = 0 });
+                            customerReportCell.Add(new PickerCell { Name = "All Customers", Id = 0 });
                         }
 
-                        foreach (var category in Client.Clients)
+                        foreach (var client in Client.Clients)
                         {
-                            categoryReportCell.Add(new PickerCell { Name = category.ClientName, Id = category.ClientId });
+                            customerReportCell.Add(new PickerCell { Name = client.ClientName, Id = client.ClientId });
                         }
 
-                        categoryCell.UsePickToClose = true;
-                        categoryCell.KeepSelectedUntilBack = true;
-                        categoryCell.MaxSelectedNumber = 1;
-                        categoryCell.DisplayMember = "Name";
+                        customerCell.UsePickToClose = true;
+                        customerCell.KeepSelectedUntilBack = true;
+                        customerCell.MaxSelectedNumber = 1;
+                        customerCell.DisplayMember = "Name";
                         // Set the cell's ItemsSource to the original array.
-                        categoryCell.ItemsSource = categoryReportCell;
-                        categoryCell.SelectedItems = new ObservableCollection<PickerCell>() { categoryReportCell.FirstOrDefault()};
-                        section.Add(categoryCell);
+                        customerCell.ItemsSource = customerReportCell;
+                        customerCell.SelectedItems = new ObservableCollection<PickerCell>() { customerReportCell.FirstOrDefault()};
+                        section.Add(customerCell);
 
-                        parameterCell.ParamView = categoryCell;
+                        parameterCell.ParamView = customerCell;
                     }
                     else if (param.Item1.ToLowerInvariant() == "productid")
                     {
-                        var categoryCell = new AiForms.Renderers.PickerCell
+                        var productCell = new AiForms.Renderers.PickerCell
                         {
                             Title = GetName(param.Item1, param.Item3),
                             BackgroundColor = GlobalSettings.MainTextColor,
@@ -338,33 +338,33 @@ namespace ElraVia.Pages
                             IconSize = new Size(32, 32),
                             Description = param.Item3,
                         };
-                        var categoryReportCell = new ObservableCollection<PickerCell>();
+                        var productReportCell = new ObservableCollection<PickerCell>();
 
                         if (param.Item3.ToLower().Contains("totals"))
                         {
-                            categoryReportCell.Add(new PickerCell { Name = "Totals", Id = -1 });
+                            productReportCell.Add(new PickerCell { Name = "Totals", Id = -1 });
                         }
 
-                        categoryReportCell.Add(new PickerCell { Name = "All Products", Id = 0 });
-                        foreach (var category in Product.Products)
+                        productReportCell.Add(new PickerCell { Name = "All Products", Id = 0 });
+                        foreach (var product in Product.Products)
                         {
-                            categoryReportCell.Add(new PickerCell { Name = category.Name, Id = category.ProductId });
+                            productReportCell.Add(new PickerCell { Name = product.Name, Id = product.ProductId });
                         }
 
-                        categoryCell.UsePickToClose = true;
-                        categoryCell.KeepSelectedUntilBack = true;
-                        categoryCell.MaxSelectedNumber = 1;
-                        categoryCell.DisplayMember = "Name";
+                        productCell.UsePickToClose = true;
+                        productCell.KeepSelectedUntilBack = true;
+                        productCell.MaxSelectedNumber = 1;
+                        productCell.DisplayMember = "Name";
                         // Set the cell's ItemsSource to the original array.
-                        categoryCell.ItemsSource = categoryReportCell;
-                        categoryCell.SelectedItems = new ObservableCollection<PickerCell>() { categoryReportCell.FirstOrDefault() };
-                        section.Add(categoryCell);
+                        productCell.ItemsSource = productReportCell;
+                        productCell.SelectedItems = new ObservableCollection<PickerCell>() { productReportCell.FirstOrDefault() };
+                        section.Add(productCell);
 
-                        parameterCell.ParamView = categoryCell;
+                        parameterCell.ParamView = productCell;
                     }
                     else if (param.Item1.ToLowerInvariant() == "inventorysiteid")
                     {
-                        var categoryCell = new AiForms.Renderers.PickerCell
+                        var inventorySiteCell = new AiForms.Renderers.PickerCell
                         {
                             Title = GetName(param.Item1, param.Item3),
                             BackgroundColor = GlobalSettings.MainTextColor,
@@ -390,21 +390,21 @@ namespace ElraVia.Pages
                             itemsSources.Add(new PickerCell { Name = $"All {parameterName}", Id = 0 });
                         }
 
-                        foreach (var state in InventorySite.InventorySiteList)
+                        foreach (var site in InventorySite.InventorySiteList)
                         {
-                            itemsSources.Add(new PickerCell { Name = state.Name, Id = state.Id });
+                            itemsSources.Add(new PickerCell { Name = site.Name, Id = site.Id });
                         }
 
-                        categoryCell.UsePickToClose = true;
-                        categoryCell.KeepSelectedUntilBack = true;
-                        categoryCell.MaxSelectedNumber = 1;
-                        categoryCell.DisplayMember = "Name";
+                        inventorySiteCell.UsePickToClose = true;
+                        inventorySiteCell.KeepSelectedUntilBack = true;
+                        inventorySiteCell.MaxSelectedNumber = 1;
+                        inventorySiteCell.DisplayMember = "Name";
                         // Set the cell's ItemsSource to the original array.
-                        categoryCell.ItemsSource = itemsSources;
-                        categoryCell.SelectedItems = new ObservableCollection<PickerCell>() { itemsSources.FirstOrDefault() };
-                        section.Add(categoryCell);
+                        inventorySiteCell.ItemsSource = itemsSources;
+                        inventorySiteCell.SelectedItems = new ObservableCollection<PickerCell>() { itemsSources.FirstOrDefault() };
+                        section.Add(inventorySiteCell);
 
-                        parameterCell.ParamView = categoryCell;
+                        parameterCell.ParamView = inventorySiteCell;
                     }
                     else if (param.Item1.ToLowerInvariant() == "salesmanroleid")
                     {
@@ -412,7 +412,7 @@ namespace ElraVia.Pages
                         // description, and the remaining segments list the role ids to offer,
                         // checked by ValidateFilter.
                         var info = param.Item3.Split('#');
-                        var categoryCell = new AiForms.Renderers.PickerCell
+                        var roleCell = new AiForms.Renderers.PickerCell
                         {
                             Title = info[0],
                             BackgroundColor = GlobalSettings.MainTextColor,
@@ -421,32 +421,32 @@ namespace ElraVia.Pages
                             IconSize = new Size(32, 32),
                             Description = info[0],
                         };
-                        var categoryReportCell = new ObservableCollection<PickerCell>();
-                        categoryReportCell.Add(new PickerCell { Name = "All Roles", Id = 0 });
+                        var roleReportCell = new ObservableCollection<PickerCell>();
+                        roleReportCell.Add(new PickerCell { Name = "All Roles", Id = 0 });
                         EnumeratorHelper.FillEnumeratorList<SalesmanRole>();
 
                         foreach (var item in EnumeratorHelper.EnumeratorList)
                         {
                             if (ValidateFilter(info, item.Id))
                             {
-                                categoryReportCell.Add(new PickerCell { Name = item.Name, Id = item.Id });
+                                roleReportCell.Add(new PickerCell { Name = item.Name, Id = item.Id });
                             }
                         }
 
-                        categoryCell.UsePickToClose = true;
-                        categoryCell.KeepSelectedUntilBack = true;
-                        categoryCell.MaxSelectedNumber = 1;
-                        categoryCell.DisplayMember = "Name";
+                        roleCell.UsePickToClose = true;
+                        roleCell.KeepSelectedUntilBack = true;
+                        roleCell.MaxSelectedNumber = 1;
+                        roleCell.DisplayMember = "Name";
                         // Set the cell's ItemsSource to the original array.
-                        categoryCell.ItemsSource = categoryReportCell;
-                        categoryCell.SelectedItems = new ObservableCollection<PickerCell>() { categoryReportCell.FirstOrDefault() };
-                        section.Add(categoryCell);
+                        roleCell.ItemsSource = roleReportCell;
+                        roleCell.SelectedItems = new ObservableCollection<PickerCell>() { roleReportCell.FirstOrDefault() };
+                        section.Add(roleCell);
 
-                        parameterCell.ParamView = categoryCell;
+                        parameterCell.ParamView = roleCell;
                     }
                     else if (param.Item1.ToLowerInvariant() == "vendorid")
                     {
-                        var categoryCell = new AiForms.Renderers.PickerCell
+                        var vendorCell = new AiForms.Renderers.PickerCell
                         {
                             Title = GetName(param.Item1, param.Item3),
                             BackgroundColor = GlobalSettings.MainTextColor,
@@ -455,37 +455,37 @@ namespace ElraVia.Pages
                             IconSize = new Size(32, 32),
                             Description = param.Item3,
                         };
-                        var categoryReportCell = new ObservableCollection<PickerCell>();
+                        var vendorReportCell = new ObservableCollection<PickerCell>();
 
                         if (param.Item3.ToLower().Contains("totals"))
                         {
-                            categoryReportCell.Add(new PickerCell { Name = "Totals", Id = -1 });
+                            vendorReportCell.Add(new PickerCell { Name = "Totals", Id = -1 });
                         }
                         // Only the phrase "all vendors" adds the Id 0 entry, not just "all".
                         if (param.Item3.ToLowerInvariant().Contains("all vendors"))
                         {
-                            categoryReportCell.Add(new PickerCell { Name = "All Vendors", Id = 0 });
+                            vendorReportCell.Add(new PickerCell { Name = "All Vendors", Id = 0 });
                         }
 
-                        foreach (var state in Vendor.VendorList)
+                        foreach (var vendor in Vendor.VendorList)
                         {
-                            categoryReportCell.Add(new PickerCell { Name = state.Name, Id = state.Id });
+                            vendorReportCell.Add(new PickerCell { Name = vendor.Name, Id = vendor.Id });
                         }
 
-                        categoryCell.UsePickToClose = true;
-                        categoryCell.KeepSelectedUntilBack = true;
-                        categoryCell.MaxSelectedNumber = 1;
-                        categoryCell.DisplayMember = "Name";
-                        categoryCell.ItemsSource = categoryReportCell;
-                        categoryCell.SelectedItems = new ObservableCollection<PickerCell>() { categoryReportCell.FirstOrDefault() };
-                        section.Add(categoryCell);
+                        vendorCell.UsePickToClose = true;
+                        vendorCell.KeepSelectedUntilBack = true;
+                        vendorCell.MaxSelectedNumber = 1;
+                        vendorCell.DisplayMember = "Name";
+                        vendorCell.ItemsSource = vendorReportCell;
+                        vendorCell.SelectedItems = new ObservableCollection<PickerCell>() { vendorReportCell.FirstOrDefault() };
+                        section.Add(vendorCell);
 
-                        parameterCell.ParamView = categoryCell;
+                        parameterCell.ParamView = vendorCell;
                     }
                     else if (param.Item1.ToLowerInvariant() == "methodofpaymentid")
                     {
 
-                        var categoryCell = new AiForms.Renderers.PickerCell
+                        var methodOfPaymentCell = new AiForms.Renderers.PickerCell
                         {
                             Title = GetName(param.Item1, param.Item3),
                             BackgroundColor = GlobalSettings.MainTextColor,
@@ -494,17 +494,17 @@ namespace ElraVia.Pages
                             IconSize = new Size(32, 32),
                             Description = param.Item3,
                         };
-                        var categoryReportCell = new ObservableCollection<PickerCell>();
+                        var methodOfPaymentReportCell = new ObservableCollection<PickerCell>();
 
                         if (param.Item3.ToLower().Contains("totals"))
                         {
-                            categoryReportCell.Add(new PickerCell { Name = "Totals", Id = -1 });
+                            methodOfPaymentReportCell.Add(new PickerCell { Name = "Totals", Id = -1 });
                         }
                         // The phrase must be "all method of payment" exactly, in any case, to add
                         // the Id 0 entry.
                         if (param.Item3.ToLowerInvariant().Contains("all method of payment"))
                         {
-                            categoryReportCell.Add(new PickerCell { Name = "All Method of Payment", Id = 0 });
+                            methodOfPaymentReportCell.Add(new PickerCell { Name = "All Method of Payment", Id = 0 });
                         }
 
                         // FillEnumeratorList refills the shared EnumeratorList. It has to be read
@@ -514,23 +514,23 @@ namespace ElraVia.Pages
 
                         foreach (var method in EnumeratorHelper.EnumeratorList)
                         {
-                            categoryReportCell.Add(new PickerCell { Name = method.Name, Id = method.Id });
+                            methodOfPaymentReportCell.Add(new PickerCell { Name = method.Name, Id = method.Id });
                         }
 
-                        categoryCell.UsePickToClose = true;
-                        categoryCell.KeepSelectedUntilBack = true;
-                        categoryCell.MaxSelectedNumber = 1;
-                        categoryCell.DisplayMember = "Name";
-                        categoryCell.ItemsSource = categoryReportCell;
-                        categoryCell.SelectedItems = new ObservableCollection<PickerCell>() { categoryReportCell.FirstOrDefault() };
-                        section.Add(categoryCell);
+                        methodOfPaymentCell.UsePickToClose = true;
+                        methodOfPaymentCell.KeepSelectedUntilBack = true;
+                        methodOfPaymentCell.MaxSelectedNumber = 1;
+                        methodOfPaymentCell.DisplayMember = "Name";
+                        methodOfPaymentCell.ItemsSource = methodOfPaymentReportCell;
+                        methodOfPaymentCell.SelectedItems = new ObservableCollection<PickerCell>() { methodOfPaymentReportCell.FirstOrDefault() };
+                        section.Add(methodOfPaymentCell);
 
-                        parameterCell.ParamView = categoryCell;
+                        parameterCell.ParamView = methodOfPaymentCell;
                     }
                     else if (param.Item1.ToLowerInvariant() == "paymentstatusid")
                     {
 
-                        var categoryCell = new AiForms.Renderers.PickerCell
+                        var paymentStatusCell = new AiForms.Renderers.PickerCell
                         {
                             Title = GetName(param.Item1, param.Item3),
                             BackgroundColor = GlobalSettings.MainTextColor,
@@ -539,37 +539,37 @@ namespace ElraVia.Pages
                             IconSize = new Size(32, 32),
                             Description = param.Item3,
                         };
-                        var categoryReportCell = new ObservableCollection<PickerCell>();
+                        var paymentStatusReportCell = new ObservableCollection<PickerCell>();
 
                         if (param.Item3.ToLower().Contains("totals"))
                         {
-                            categoryReportCell.Add(new PickerCell { Name = "Totals", Id = -1 });
+                            paymentStatusReportCell.Add(new PickerCell { Name = "Totals", Id = -1 });
                         }
                         if (param.Item3.ToLowerInvariant().Contains("all payment status"))
                         {
-                            categoryReportCell.Add(new PickerCell { Name = "All Paymento Status", Id = 0 });
+                            paymentStatusReportCell.Add(new PickerCell { Name = "All Paymento Status", Id = 0 });
                         }
 
                         EnumeratorHelper.FillEnumeratorList<PaymentStatus>();
 
                         foreach (var status in EnumeratorHelper.EnumeratorList)
                         {
-                            categoryReportCell.Add(new PickerCell { Name = status.Name, Id = status.Id });
+                            paymentStatusReportCell.Add(new PickerCell { Name = status.Name, Id = status.Id });
                         }
 
-                        categoryCell.UsePickToClose = true;
-                        categoryCell.KeepSelectedUntilBack = true;
-                        categoryCell.MaxSelectedNumber = 1;
-                        categoryCell.DisplayMember = "Name";
-                        categoryCell.ItemsSource = categoryReportCell;
-                        categoryCell.SelectedItems = new ObservableCollection<PickerCell>() { categoryReportCell.FirstOrDefault() };
-                        section.Add(categoryCell);
+                        paymentStatusCell.UsePickToClose = true;
+                        paymentStatusCell.KeepSelectedUntilBack = true;
+                        paymentStatusCell.MaxSelectedNumber = 1;
+                        paymentStatusCell.DisplayMember = "Name";
+                        paymentStatusCell.ItemsSource = paymentStatusReportCell;
+                        paymentStatusCell.SelectedItems = new ObservableCollection<PickerCell>() { paymentStatusReportCell.FirstOrDefault() };
+                        section.Add(paymentStatusCell);
 
-                        parameterCell.ParamView = categoryCell;
+                        parameterCell.ParamView = paymentStatusCell;
                     }
                     else if (param.Item1.ToLowerInvariant() == "usertypeid")
                     {
-                        var categoryCell = new AiForms.Renderers.PickerCell
+                        var userTypeCell = new AiForms.Renderers.PickerCell
                         {
                             Title = GetName(param.Item1, param.Item3),
                             BackgroundColor = GlobalSettings.MainTextColor,
@@ -578,33 +578,33 @@ namespace ElraVia.Pages
                             IconSize = new Size(32, 32),
                             Description = param.Item3,
                         };
-                        var categoryReportCell = new ObservableCollection<PickerCell>();
+                        var userTypeReportCell = new ObservableCollection<PickerCell>();
 
                         if (param.Item3.ToLower().Contains("totals"))
                         {
-                            categoryReportCell.Add(new PickerCell { Name = "Totals", Id = -1 });
+                            userTypeReportCell.Add(new PickerCell { Name = "Totals", Id = -1 });
                         }
 
                         EnumeratorHelper.FillEnumeratorList<UserType>();
 
                         foreach (var userType in EnumeratorHelper.EnumeratorList)
                         {
-                            categoryReportCell.Add(new PickerCell { Name = userType.Name, Id = userType.Id });
+                            userTypeReportCell.Add(new PickerCell { Name = userType.Name, Id = userType.Id });
                         }
 
-                        categoryCell.UsePickToClose = true;
-                        categoryCell.KeepSelectedUntilBack = true;
-                        categoryCell.MaxSelectedNumber = 1;
-                        categoryCell.DisplayMember = "Name";
-                        categoryCell.ItemsSource = categoryReportCell;
-                        categoryCell.SelectedItems = new ObservableCollection<PickerCell>() { categoryReportCell.FirstOrDefault() };
-                        section.Add(categoryCell);
+                        userTypeCell.UsePickToClose = true;
+                        userTypeCell.KeepSelectedUntilBack = true;
+                        userTypeCell.MaxSelectedNumber = 1;
+                        userTypeCell.DisplayMember = "Name";
+                        userTypeCell.ItemsSource = userTypeReportCell;
+                        userTypeCell.SelectedItems = new ObservableCollection<PickerCell>() { userTypeReportCell.FirstOrDefault() };
+                        section.Add(userTypeCell);
 
-                        parameterCell.ParamView = categoryCell;
+                        parameterCell.ParamView = userTypeCell;
                     }
                     else if (param.Item1.ToLowerInvariant() == "typetransactionid")
                     {
-                        var categoryCell = new AiForms.Renderers.PickerCell
+                        var typeTransactionCell = new AiForms.Renderers.PickerCell
                         {
                             Title = GetName(param.Item1, param.Item3),
                             BackgroundColor = GlobalSettings.MainTextColor,
@@ -613,37 +613,37 @@ namespace ElraVia.Pages
                             IconSize = new Size(32, 32),
                             Description = param.Item3,
                         };
-                        var categoryReportCell = new ObservableCollection<PickerCell>();
+                        var typeTransactionReportCell = new ObservableCollection<PickerCell>();
 
                         if (param.Item3.ToLower().Contains("totals"))
                         {
-                            categoryReportCell.Add(new PickerCell { Name = "Totals", Id = -1 });
+                            typeTransactionReportCell.Add(new PickerCell { Name = "Totals", Id = -1 });
                         }
 
                         EnumeratorHelper.FillEnumeratorList<TypeTransaction>();
 
                         // These items are sorted by Id, so the lowest Id is the default selection.
-                        foreach (var status in EnumeratorHelper.EnumeratorList.OrderBy(o => o.Id))
+                        foreach (var typeTransaction in EnumeratorHelper.EnumeratorList.OrderBy(o => o.Id))
                         {
-                            categoryReportCell.Add(new PickerCell { Name = status.Name, Id = status.Id });
+                            typeTransactionReportCell.Add(new PickerCell { Name = typeTransaction.Name, Id = typeTransaction.Id });
                         }
 
-                        categoryCell.UsePickToClose = true;
-                        categoryCell.KeepSelectedUntilBack = true;
-                        categoryCell.MaxSelectedNumber = 1;
-                        categoryCell.DisplayMember = "Name";
-                        categoryCell.ItemsSource = categoryReportCell;
-                        categoryCell.SelectedItems = new ObservableCollection<PickerCell>() { categoryReportCell.FirstOrDefault() };
-                        section.Add(categoryCell);
+                        typeTransactionCell.UsePickToClose = true;
+                        typeTransactionCell.KeepSelectedUntilBack = true;
+                        typeTransactionCell.MaxSelectedNumber = 1;
+                        typeTransactionCell.DisplayMember = "Name";
+                        typeTransactionCell.ItemsSource = typeTransactionReportCell;
+                        typeTransactionCell.SelectedItems = new ObservableCollection<PickerCell>() { typeTransactionReportCell.FirstOrDefault() };
+                        section.Add(typeTransactionCell);
 
-                        parameterCell.ParamView = categoryCell;
+                        parameterCell.ParamView = typeTransactionCell;
                     }
                     else if (param.Item1 == "RadioCell" && param.Item3.Contains("#"))
                     {
                         var options = param.Item3.Split('#');
                         var description = string.Empty;
                         var title = string.Empty;
-                        var categoryReportCell = new ObservableCollection<PickerCell>();
+                        var radioReportCell = new ObservableCollection<PickerCell>();
 
                         for (int i = 0; i < options.Length; i++)
                         {
@@ -658,12 +658,12 @@ namespace ElraVia.Pages
                                 default:
                                     // The first two segments are the title and description, so
                                     // option i gets Id i - 2.
-                                    categoryReportCell.Add(new PickerCell { Name = options[i], Id = i - 2 });
+                                    radioReportCell.Add(new PickerCell { Name = options[i], Id = i - 2 });
                                     break;
                             }                            
                         }
 
-                        var categoryCell = new AiForms.Renderers.PickerCell
+                        var radioCell = new AiForms.Renderers.PickerCell
                         {
                             Title = title,
                             BackgroundColor = GlobalSettings.MainTextColor,
@@ -673,16 +673,16 @@ namespace ElraVia.Pages
                             Description = description,
                         };
 
-                        categoryCell.UsePickToClose = false;
-                        categoryCell.KeepSelectedUntilBack = true;
-                        categoryCell.MaxSelectedNumber = 1;
-                        categoryCell.DisplayMember = "Name";
-                        categoryCell.ItemsSource = categoryReportCell;                       
-                        categoryCell.SelectedItems = new ObservableCollection<PickerCell>() { categoryReportCell.FirstOrDefault() };
+                        radioCell.UsePickToClose = false;
+                        radioCell.KeepSelectedUntilBack = true;
+                        radioCell.MaxSelectedNumber = 1;
+                        radioCell.DisplayMember = "Name";
+                        radioCell.ItemsSource = radioReportCell;                       
+                        radioCell.SelectedItems = new ObservableCollection<PickerCell>() { radioReportCell.FirstOrDefault() };
 
-                        section.Add(categoryCell);
+                        section.Add(radioCell);
 
-                        parameterCell.ParamView = categoryCell;
+                        parameterCell.ParamView = radioCell;
                     }
                     else
                     {
@@ -792,9 +792,9 @@ namespace ElraVia.Pages
                             pickerItems.Add(new PickerCell { Name = "All Salesmans", Id = 0 });
                         }
 
-                        foreach (var category in Employee.Employees.OrderBy(o => o.Name))
+                        foreach (var employee in Employee.Employees.OrderBy(o => o.Name))
                         {
-                            pickerItems.Add(new PickerCell { Name = category.Name, Id = category.Id });
+                            pickerItems.Add(new PickerCell { Name = employee.Name, Id = employee.Id });
                         }
 
                         picker.UsePickToClose = false;
@@ -826,9 +826,9 @@ namespace ElraVia.Pages
                             pickerItems.Add(new PickerCell { Name = "All Products", Id = 0 });
                         }
 
-                        foreach (var category in Product.Products)
+                        foreach (var product in Product.Products)
                         {
-                            pickerItems.Add(new PickerCell { Name = category.Name, Id = category.ProductId });
+                            pickerItems.Add(new PickerCell { Name = product.Name, Id = product.ProductId });
                         }
 
                         picker.UsePickToClose = false;
@@ -978,9 +978,9 @@ namespace ElraVia.Pages
                             pickerItems.Add(new PickerCell { Name = "All Vendos", Id = 0 });
                         }
 
-                        foreach (var vendors in Classes.Vendor.VendorList)
+                        foreach (var vendor in Classes.Vendor.VendorList)
                         {
-                            pickerItems.Add(new PickerCell { Name = vendors.Name, Id = vendors.Id });
+                            pickerItems.Add(new PickerCell { Name = vendor.Name, Id = vendor.Id });
                         }
 
                         picker.UsePickToClose = false;
